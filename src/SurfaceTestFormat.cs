@@ -382,12 +382,9 @@ namespace renvofen.micaps3
                 }
             }
 
-            // A token still open at the end of the line is only added when the last char is a
-            // digit; a trailing word is dropped. This check uses the full line length, not the
-            // capped 100.
-            if (line.Length > 0 && line[line.Length - 1] >= '0' && line[line.Length - 1] <= '9')
+            if (flag == true)
             {
-                array[count] = line.Substring(begin, line.Length - begin);
+                array[count] = line.Substring(begin, length - begin);
                 count++;
             }
             array[0] = Convert.ToString(count - 1);

@@ -92,6 +92,18 @@ public class SurfaceTests
     }
 
     [Fact]
+    public void TokenizerKeepsTrailingTokenWithinScan()
+    {
+        string[] tokens = SurfaceTestFormat.ToStringArray("diamond 1 x");
+        Assert.Equal("3", tokens[0]);
+        Assert.Equal("x", tokens[3]);
+        Assert.Equal("3", SurfaceTestFormat.ToStringArray("diamond 1 08年01月01日08时地面填图")[0]);
+        tokens = SurfaceTestFormat.ToStringArray(new string('a', 99) + " 7 8");
+        Assert.Equal("1", tokens[0]);
+        Assert.Null(tokens[2]);
+    }
+
+    [Fact]
     public void ButtonTogglesChartOnceFileIsOpen()
     {
         GlobalRes.noMessageBox = true;
