@@ -14,7 +14,7 @@ namespace renvofen.micaps3
         //图表控件,类型取Control,使外挂的拖动处理挂在会触发的鼠标事件上
         public Control m_ChartControl;
 
-        //elementnames及其在站点记录中的位置
+        //要素名称及其在站点记录中的位置
         static readonly string[] elementnames = { "总云量", "风速", "6小时降水", "露点", "能见度", "温度" };
         static readonly int[] elementindex = { 6, 8, 13, 17, 18, 20 };
 
