@@ -209,9 +209,8 @@ namespace renvofen.micaps3
                 surp.m_ChartControl.MouseDown += new MouseEventHandler(this.OnMouseDown);
                 surp.m_ChartControl.MouseUp += new MouseEventHandler(this.OnMouseUp);
 
-                // On show, the chart reloads for the last station, which starts as "54511". Once a
-                // map click has been handled it is the last station found, or "-9999" if that
-                // click missed every station.
+                // On show, the chart reloads for the last station, which starts as "54511" and is
+                // then the last station a map click found; a click that misses every station keeps it.
                 surp.Initializebegin(filename1, stationhao);
             }
             else
@@ -241,11 +240,11 @@ namespace renvofen.micaps3
                 //与上次鼠标的位置比较得到移动长度，赋值给surp的location
                 currpoint.X = e.X;
                 currpoint.Y = e.Y;
-                // The offsets add up over drags, so each drag moves the panel from where it was
-                // left. The clamps keep at least 10 pixels of the panel on screen at the left and
-                // top. Right and bottom are not limited.
-                lengthx += currpoint.X - lastpoint.X;
-                lengthy += currpoint.Y - lastpoint.Y;
+                // Each drag moves the panel from where it stands, also after a show or Resize has
+                // put it back at the origin. The clamps keep at least 10 pixels of the panel on
+                // screen at the left and top. Right and bottom are not limited.
+                lengthx = surp.Location.X + currpoint.X - lastpoint.X;
+                lengthy = surp.Location.Y + currpoint.Y - lastpoint.Y;
                 if (lengthx < -surp.Width + 10)
                     lengthx = -surp.Width + 10;
                 if(lengthy<-surp.Height + 10)
@@ -278,8 +277,8 @@ namespace renvofen.micaps3
             latyy = -9999;
             lonxx = -9999;
             // The sentinel "-9999" marks that no station was hit, so a click away from every
-            // station leaves the chart as it is.
-            stationhao = "-9999";
+            // station leaves the chart and the last station as they are.
+            string newhao = "-9999";
             pathpp = filename1;
             // Station lookup runs only for type 1 data, which is the only type TestFormatByHeader
             // accepts.
@@ -303,15 +302,16 @@ namespace renvofen.micaps3
                         // order.
                         if (Math.Sqrt((lonlat.X - lonxx) * (lonlat.X - lonxx) + (lonlat.Y - latyy) * (lonlat.Y - latyy)) <= 0.1)//判断与站点的距离
                         {
-                            stationhao = tmp[1];
+                            newhao = tmp[1];
                             break;
                         }
                     }
                     sr.Close();
                 }
 
-                if (stationhao != "-9999")
+                if (newhao != "-9999")
                 {
+                    stationhao = newhao;
                     surp.Initializebegin(filename1, stationhao);
                 }
             }

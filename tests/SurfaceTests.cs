@@ -135,6 +135,15 @@ public class SurfaceTests
             Assert.Equal(tianjin, Values());
             handler.MapMessageHandler(map, 1, 1, 0, Point.Empty, new PointF(80f, 50f), new ArrayList());
             Assert.Equal(tianjin, Values());
+            //没点中站点后仍记得54527:换文件再显示时画新文件中该站
+            ts.Items[1].PerformClick();
+            string other = Path.GetTempFileName();
+            File.WriteAllText(other, File.ReadAllText(plugin.DeployPath + "/testdata.tlp").Replace("39.08 2 32 6", "39.08 2 32 1"));
+            plugin.TestFormatByFileName(other);
+            plugin.TestFormatByHeader("diamond 1");
+            ts.Items[1].PerformClick();
+            File.Delete(other);
+            Assert.Equal(new double[] { 1, 3, PointPairBase.Missing, -9.5, 8, -1.8 }, Values());
         }
     }
 
@@ -150,6 +159,12 @@ public class SurfaceTests
             Mouse("OnMouseDown", 0, 0);
             Mouse("OnMouseUp", -2000, -2000);
             Assert.Equal(new Point(-730, -470), SurfaceTestFormat.surp.Location);
+            //重新显示把面板放回原点后,拖动从原点算起
+            ts.Items[1].PerformClick();
+            ts.Items[1].PerformClick();
+            Mouse("OnMouseDown", 0, 0);
+            Mouse("OnMouseUp", 10, 20);
+            Assert.Equal(new Point(10, 20), SurfaceTestFormat.surp.Location);
         }
     }
 
