@@ -55,29 +55,18 @@ namespace renvofen.micaps3
 
         private string pathtmp;
 
-        private UIMessage _createdMessages;
-        public event UIMessage createdMessages
-        {
-            add
-            {
-                _createdMessages = (UIMessage)System.Delegate.Combine(_createdMessages, value);
-            }
-            remove
-            {
-                _createdMessages = (UIMessage)System.Delegate.Remove(_createdMessages, value);
-            }
-        }
+        public event UIMessage createdMessages;
 
 
         public void FireUIMessage(string type, object param)
         {
             //告诉上层有数据调入
 
-            if (_createdMessages != null)
+            if (createdMessages != null)
             {
                 // The type and param arguments are ignored; listeners always get "DataReady" with
                 // the testdata.tlp path.
-                _createdMessages("DataReady", DeployPath + "\\testdata.tlp");
+                createdMessages("DataReady", DeployPath + "\\testdata.tlp");
             }
         }
 
