@@ -18,7 +18,6 @@ namespace renvofen.micaps3
         //需要用到的全局变量
         #region 
 
-        string pathpp;
         double latyy;
         double lonxx;
         string filename1;
@@ -262,20 +261,18 @@ namespace renvofen.micaps3
             Point scrPos, PointF lonlat, ArrayList objectsOnGraphic)
         {
             surp.Refresh();
-            pathpp = "-9999";
             latyy = -9999;
             lonxx = -9999;
             // The sentinel "-9999" marks that no station was hit, so a click away from every
             // station leaves the chart and the last station as they are.
             string newhao = "-9999";
-            pathpp = filename1;
             // Station lookup runs only for type 1 data, which is the only type TestFormatByHeader
             // accepts.
             if (choice == "1")
             {//实况格式
-                if (File.Exists(pathpp))
+                if (File.Exists(filename1))
                 {
-                    StreamReader sr = new StreamReader(pathpp);
+                    StreamReader sr = new StreamReader(filename1);
                     // The first two lines are header lines; station records start on the third
                     // line, with the station id in token 1, longitude in token 2 and latitude in
                     // token 3.
